@@ -262,9 +262,9 @@ namespace VALMEBEX
 
 		private HttpResponseArgs ProcessBinaryResponse(HttpWebResponse response, HttpRequestArgs requestArgs)
 		{
+			// Status and headers are read first, since ReadContent closes the response.
 			HttpResponseArgs responseArgs = new HttpResponseArgs(requestArgs)
 			{
-				BinaryContent = this.ReadContent(response, requestArgs),
 				StatusCode = (int)response.StatusCode
 			};
 			
@@ -272,6 +272,7 @@ namespace VALMEBEX
 			{
 				responseArgs.Headers[name] = response.Headers[name];
 			}
+			responseArgs.BinaryContent = this.ReadContent(response, requestArgs);
 
 			// Any body not marked application/octet-stream is also decoded as UTF-8 text; the
 			// bytes stay in BinaryContent either way.
