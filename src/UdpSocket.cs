@@ -63,8 +63,8 @@ namespace VALMEBEX
 				addressInUse = false;
 			}
 			catch (SocketException se) {
-				// 10048 is the Winsock WSAEADDRINUSE code for an address already in use.
-				if (se.ErrorCode != 10048) throw se;
+				// SocketErrorCode is the platform-neutral code; ErrorCode holds the system's own number.
+				if (se.SocketErrorCode != SocketError.AddressAlreadyInUse) throw se;
 				addressInUse = true;
 			}
 		}
