@@ -9,10 +9,13 @@ namespace VALMEBEX
 	public class TimeoutTimer
 	{
 		private object _Lock = new object();
+
+		/// <summary>
+		/// Set while the timer is armed; cleared by Stop or when the callback wins.
+		/// </summary>
 		private Timer _Timer;
 		private SingleAction<object> _Callback;
 		private object _State;
-		private bool _Running;
 
 		/// <summary>
 		/// Counts the starts, so a callback left over from an earlier start is ignored.
@@ -25,7 +28,6 @@ namespace VALMEBEX
 			{
 				_Callback = callback;
 				_State = state;
-				_Running = true;
 				_Generation++;
 				_Timer = new Timer(TimerCallback, _Generation, timeout, Timeout.Infinite);
 			}
@@ -39,14 +41,10 @@ namespace VALMEBEX
 		{
 			lock (_Lock)
 			{
-				bool stopped = _Running;
-				_Running = false;
-				if (_Timer != null)
-				{
-					_Timer.Dispose();
-					_Timer = null;
-				}
-				return stopped;
+				if (_Timer == null) return false;
+				_Timer.Dispose();
+				_Timer = null;
+				return true;
 			}
 		}
 
@@ -56,8 +54,9 @@ namespace VALMEBEX
 			object state;
 			lock (_Lock)
 			{
-				if (!_Running || (int)generation != _Generation) return;
-				_Running = false;
+				if (_Timer == null || (int)generation != _Generation) return;
+				_Timer.Dispose();
+				_Timer = null;
 				callback = _Callback;
 				state = _State;
 			}
