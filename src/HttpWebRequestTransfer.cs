@@ -151,6 +151,8 @@ namespace VALMEBEX
 		private void BeginGetRequestStreamTimeout(object s) {
 			HttpWebRequestTransferState state = (HttpWebRequestTransferState)s;
 
+			// Aborted so the request frees its connection; its late completion is then dropped.
+			state.Request.Abort();
 			state.Callback(new HttpResponseArgs(state.RequestArgs)
 			{
 				Exception = new Exception("HTTP request timed out.")
@@ -164,7 +166,7 @@ namespace VALMEBEX
 			SingleAction<HttpResponseArgs> callback = state.Callback;
 
 			// Stop returning false means the timeout already reported, so this late completion is
-			// dropped to avoid a second callback.
+			// only ended and closed, without a second callback.
 			if (state.Timer.Stop())
 			{
 				try
@@ -186,6 +188,10 @@ namespace VALMEBEX
 					});
 				}
 			}
+			else
+			{
+				try { request.EndGetRequestStream(result).Close(); } catch { }
+			}
 		}
 
 		private void BeginGetResponse(HttpWebRequestTransferState state)
@@ -200,6 +206,8 @@ namespace VALMEBEX
 		{
 			HttpWebRequestTransferState state = (HttpWebRequestTransferState)s;
 
+			// Aborted so the request frees its connection; its late completion is then dropped.
+			state.Request.Abort();
 			state.Callback(new HttpResponseArgs(state.RequestArgs)
 			{
 				Exception = new Exception("HTTP request timed out waiting for response.")
@@ -255,6 +263,13 @@ namespace VALMEBEX
 				}
 
 				callback(responseArgs);
+			}
+			else
+			{
+				// The timeout already reported; the late response is only closed to free its connection.
+				try { request.EndGetResponse(result).Close(); }
+				catch (WebException we) { if (we.Response != null) we.Response.Close(); }
+				catch { }
 			}
 		}
 

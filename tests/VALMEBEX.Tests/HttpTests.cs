@@ -18,6 +18,7 @@ namespace VALMEBEX.Tests
 		private HttpListener Listener = new HttpListener();
 		public string Url { get; private set; }
 		public string LastMethod, LastBody, LastHeader;
+		public bool ClientGone;
 		public ManualResetEventSlim Release = new ManualResetEventSlim();
 		public ManualResetEventSlim Answered = new ManualResetEventSlim();
 
@@ -73,8 +74,12 @@ namespace VALMEBEX.Tests
 					break;
 			}
 			response.AddHeader("X-Reply", "yes");
-			response.OutputStream.Write(body, 0, body.Length);
-			response.Close();
+			try
+			{
+				response.OutputStream.Write(body, 0, body.Length);
+				response.Close();
+			}
+			catch (HttpListenerException) { ClientGone = true; }
 			Answered.Set();
 		}
 
@@ -214,6 +219,7 @@ namespace VALMEBEX.Tests
 				Assert.Equal("HTTP request timed out waiting for response.", first.Message);
 				Server.Release.Set();
 				Assert.True(Server.Answered.Wait(10000));
+				Assert.True(Server.ClientGone);
 				Assert.False(secondCall.Wait(1000));
 				Assert.Equal(1, calls);
 			}
