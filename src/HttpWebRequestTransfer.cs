@@ -146,7 +146,16 @@ namespace VALMEBEX
 			HttpRequestArgs requestArgs = state.RequestArgs;
 
 			state.Timer.Start(requestArgs.Timeout, BeginGetRequestStreamTimeout, state);
-			request.BeginGetRequestStream(this.EndGetRequestStream, state);
+			try
+			{
+				request.BeginGetRequestStream(this.EndGetRequestStream, state);
+			}
+			catch
+			{
+				// A begin call that throws is reported by the caller, so the timer must not report it
+				// too; Stop returning false means the timeout already has.
+				if (state.Timer.Stop()) throw;
+			}
 		}
 		private void BeginGetRequestStreamTimeout(object s) {
 			HttpWebRequestTransferState state = (HttpWebRequestTransferState)s;
@@ -200,7 +209,16 @@ namespace VALMEBEX
 			HttpRequestArgs requestArgs = state.RequestArgs;
 
 			state.Timer.Start(requestArgs.Timeout, BeginGetResponseTimeout, state);
-			request.BeginGetResponse(this.EndGetResponse, state);
+			try
+			{
+				request.BeginGetResponse(this.EndGetResponse, state);
+			}
+			catch
+			{
+				// A begin call that throws is reported by the caller, so the timer must not report it
+				// too; Stop returning false means the timeout already has.
+				if (state.Timer.Stop()) throw;
+			}
 		}
 		private void BeginGetResponseTimeout(object s)
 		{

@@ -85,13 +85,16 @@ namespace VALMEBEX
 		private void SendAsyncCallback(IAsyncResult result)
 		{
 			UdpSendArgs sendArgs = (UdpSendArgs)result.AsyncState;
+			bool sent = false;
 			
 			try {
 				this.Socket.EndSendTo(result);
+				sent = true;
 				this.RaiseSendSuccess(sendArgs);
 				this.RaiseSendComplete(sendArgs);
 			}
-			catch (Exception ex) {
+			// An exception from the caller's own handlers is not a failed send, so it is not caught.
+			catch (Exception ex) when (!sent) {
 				// Any EndSendTo error is wrapped with a prefix and the original kept as
 				// InnerException, so callers see one message form.
 				this.RaiseSendFailure(sendArgs, new Exception(String.Format("Could not send. {0}", ex.Message), ex));
@@ -121,6 +124,7 @@ namespace VALMEBEX
 		private void ReceiveAsyncCallback(IAsyncResult result)
 		{
 			UdpReceiveArgs receiveArgs = (UdpReceiveArgs)result.AsyncState;
+			bool received = false;
 
 			try {
 				EndPoint remoteEndPoint = (this.Socket.AddressFamily == AddressFamily.InterNetwork ? (EndPoint)new IPEndPoint(IPAddress.Any, 0) : (EndPoint)new IPEndPoint(IPAddress.IPv6Any, 0));
@@ -133,10 +137,12 @@ namespace VALMEBEX
 				Array.Copy(this.ReceiveBuffer, 0, receivedBuffer, 0, receivedBufferSize);
 
 				IPEndPoint remoteIPEndPoint = (IPEndPoint)remoteEndPoint;
+				received = true;
 				this.RaiseReceiveSuccess(receiveArgs, receivedBuffer, remoteIPEndPoint.Address.ToString(), remoteIPEndPoint.Port);
 				this.RaiseReceiveComplete(receiveArgs);
 			}
-			catch (Exception ex) {
+			// An exception from the caller's own handlers is not a failed receive, so it is not caught.
+			catch (Exception ex) when (!received) {
 				this.RaiseReceiveFailure(receiveArgs, new Exception(String.Format("Could not receive. {0}", ex.Message), ex));
 				this.RaiseReceiveComplete(receiveArgs);
 			}
