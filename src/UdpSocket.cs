@@ -110,7 +110,7 @@ namespace VALMEBEX
 		{
 			// The placeholder endpoint must match the socket's address family or BeginReceiveFrom
 			// rejects it.
-			EndPoint remoteEndPoint = (this.Socket.AddressFamily == AddressFamily.InterNetwork ? (EndPoint)new IPEndPoint(IPAddress.Any, 0) : (EndPoint)new IPEndPoint(IPAddress.IPv6Any, 0));
+			EndPoint remoteEndPoint = this.Socket.AddressFamily == AddressFamily.InterNetwork ? new IPEndPoint(IPAddress.Any, 0) : new IPEndPoint(IPAddress.IPv6Any, 0);
 
 			// All receives share one ReceiveBuffer, so only one receive may be outstanding at a
 			// time or datagrams overwrite each other.
@@ -127,7 +127,7 @@ namespace VALMEBEX
 			bool received = false;
 
 			try {
-				EndPoint remoteEndPoint = (this.Socket.AddressFamily == AddressFamily.InterNetwork ? (EndPoint)new IPEndPoint(IPAddress.Any, 0) : (EndPoint)new IPEndPoint(IPAddress.IPv6Any, 0));
+				EndPoint remoteEndPoint = this.Socket.AddressFamily == AddressFamily.InterNetwork ? new IPEndPoint(IPAddress.Any, 0) : new IPEndPoint(IPAddress.IPv6Any, 0);
 
 				int receivedBufferSize = this.Socket.EndReceiveFrom(result, ref remoteEndPoint);
 
