@@ -50,7 +50,7 @@ namespace VALMEBEX
                 }
                 else
                 {
-                    return (int)value;
+                    return value;
                 }
             }
             else
@@ -90,9 +90,8 @@ namespace VALMEBEX
             int pos = Position;
             // Clipped at the array end, e.g. Skip(10) with 3 left moves 3 and returns 3.
             int max = Math.Min(Bytes.Length, pos+n);
-            int x = max - pos;
             Position = max;
-            return x;
+            return max - pos;
         }
     }
 }
