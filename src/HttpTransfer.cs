@@ -29,14 +29,14 @@ namespace VALMEBEX
         {
 			// Lock-free add: retry until CompareExchange swaps in the combined delegate without
 			// another thread changing the field meanwhile.
-			add { while (true) { SingleAction<HttpSendStartArgs> initialValue = OnSendStartField; SingleAction<HttpSendStartArgs> d = (SingleAction<HttpSendStartArgs>)System.Delegate.Combine(initialValue, value); if ((object)Interlocked.CompareExchange<SingleAction<HttpSendStartArgs>>(ref OnSendStartField, d, initialValue) == initialValue) break; } }
-			remove { while (true) { SingleAction<HttpSendStartArgs> initialValue = OnSendStartField; SingleAction<HttpSendStartArgs> d = (SingleAction<HttpSendStartArgs>)System.Delegate.Remove(initialValue, value); if ((object)Interlocked.CompareExchange<SingleAction<HttpSendStartArgs>>(ref OnSendStartField, d, initialValue) == initialValue) break; } }
+			add { while (true) { SingleAction<HttpSendStartArgs> initialValue = OnSendStartField; SingleAction<HttpSendStartArgs> d = (SingleAction<HttpSendStartArgs>)System.Delegate.Combine(initialValue, value); if ((object)Interlocked.CompareExchange(ref OnSendStartField, d, initialValue) == initialValue) break; } }
+			remove { while (true) { SingleAction<HttpSendStartArgs> initialValue = OnSendStartField; SingleAction<HttpSendStartArgs> d = (SingleAction<HttpSendStartArgs>)System.Delegate.Remove(initialValue, value); if ((object)Interlocked.CompareExchange(ref OnSendStartField, d, initialValue) == initialValue) break; } }
         }
 		private static SingleAction<HttpSendFinishArgs> OnSendFinishField;
         public static event SingleAction<HttpSendFinishArgs> OnSendFinish
         {
-			add { while (true) { SingleAction<HttpSendFinishArgs> initialValue = OnSendFinishField; SingleAction<HttpSendFinishArgs> d = (SingleAction<HttpSendFinishArgs>)System.Delegate.Combine(initialValue, value); if ((object)Interlocked.CompareExchange<SingleAction<HttpSendFinishArgs>>(ref OnSendFinishField, d, initialValue) == initialValue) break; } }
-			remove { while (true) { SingleAction<HttpSendFinishArgs> initialValue = OnSendFinishField; SingleAction<HttpSendFinishArgs> d = (SingleAction<HttpSendFinishArgs>)System.Delegate.Remove(initialValue, value); if ((object)Interlocked.CompareExchange<SingleAction<HttpSendFinishArgs>>(ref OnSendFinishField, d, initialValue) == initialValue) break; } }
+			add { while (true) { SingleAction<HttpSendFinishArgs> initialValue = OnSendFinishField; SingleAction<HttpSendFinishArgs> d = (SingleAction<HttpSendFinishArgs>)System.Delegate.Combine(initialValue, value); if ((object)Interlocked.CompareExchange(ref OnSendFinishField, d, initialValue) == initialValue) break; } }
+			remove { while (true) { SingleAction<HttpSendFinishArgs> initialValue = OnSendFinishField; SingleAction<HttpSendFinishArgs> d = (SingleAction<HttpSendFinishArgs>)System.Delegate.Remove(initialValue, value); if ((object)Interlocked.CompareExchange(ref OnSendFinishField, d, initialValue) == initialValue) break; } }
         }
 
 		#endregion
